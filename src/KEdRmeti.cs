@@ -58,17 +58,19 @@ namespace KEdRmetiBD
 			g_valueA = valueA;
 			g_valueB = valueB;
 
-			// Each call replaces the channel without closing the previous one; the two values are
-			// passed straight to ServiceWrapper and kept so a later re-login can rebuild the same
-			// connection.
+			// Each call aborts the previous channel and replaces it; the two values are passed
+			// straight to ServiceWrapper and kept so a later re-login can rebuild the same connection.
+			if (this.com != null)
+				((System.ServiceModel.IClientChannel)(this.com)).Abort();
 			this.com = new ServiceWrapper<IKEdRmetiWCF>(valueA, valueB).Channel;
 		}
 
 		#region IAppServer Members
 
 		/// <summary>
-		/// On a communication failure or timeout this logs in again and retries once; a failure
-		/// during the retry escapes as a raw .NET exception, not a COMException.
+		/// On a communication failure this logs in again and retries once; a failure during the
+		/// retry escapes as a raw .NET exception, not a COMException. A timeout is passed back as a
+		/// COM error, since the server may already have applied the delta.
 		/// </summary>
 		public object AS_ApplyUpdates(String ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
 		{
@@ -93,13 +95,9 @@ namespace KEdRmetiBD
 					return DBNull.Value;
 				return obj;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException e)
             {
-				InicializaServer();
-				object obj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-				if (obj == null)
-					return DBNull.Value;
-				return obj;
+				throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + Message);
             }
 			catch (Exception e)
 			{
@@ -521,14 +519,9 @@ namespace KEdRmetiBD
 				pDataOUT = pDataOUT2;
 				return Retorno;
 			}
-			catch (System.TimeoutException)
+			catch (System.TimeoutException e)
 			{
-				InicializaServer();
-				object[] pDataIN1 = (object[])pDataIN;
-				object[] pDataOUT2;
-				int Retorno = com.EjecutarSQL(pDataIN1, out pDataOUT2, out pStError);
-				pDataOUT = pDataOUT2;
-				return Retorno;
+				throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + Message);
 			}
 			catch (Exception e)
 			{
@@ -541,7 +534,7 @@ namespace KEdRmetiBD
         #region Dispose
         /// <summary>
         /// A faulted WCF channel throws on Close, so it must be aborted instead; only the current
-        /// channel is released, never ones replaced earlier by Set_Appserver.
+        /// channel is released here, as Set_Appserver aborts the ones it replaces.
         /// </summary>
         public void Dispose()
         {

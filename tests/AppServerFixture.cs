@@ -10,11 +10,21 @@ public sealed class AppServerFixture : IDisposable
 {
 	static readonly string Exe = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../stubs/AppServer/bin/Debug/net48/AppServer.exe"));
 	readonly List<string> lines = new();
+	readonly string delay;
 	Process server;
 
 	public string Port { get; } = FreePort();
 
-	public AppServerFixture() => Start();
+	public AppServerFixture() : this(0)
+	{
+	}
+
+	/// <summary>Runs a server that makes each call after login wait the milliseconds given.</summary>
+	internal AppServerFixture(int delay)
+	{
+		this.delay = delay.ToString();
+		Start();
+	}
 
 	public static string FreePort()
 	{
@@ -27,7 +37,7 @@ public sealed class AppServerFixture : IDisposable
 
 	void Start()
 	{
-		server = new Process { StartInfo = new ProcessStartInfo("mono") { ArgumentList = { Exe, Port }, RedirectStandardOutput = true } };
+		server = new Process { StartInfo = new ProcessStartInfo("mono") { ArgumentList = { Exe, Port, delay }, RedirectStandardOutput = true } };
 		server.OutputDataReceived += (_, e) => { if (e.Data != null) lock (lines) lines.Add(e.Data); };
 		server.Start();
 		server.BeginOutputReadLine();

@@ -1,4 +1,6 @@
+using System.Reflection;
 using System.Runtime.InteropServices;
+using System.ServiceModel;
 using KEdRmetiBD;
 using Xunit;
 
@@ -134,6 +136,31 @@ public class KEdRmetiTests : IClassFixture<AppServerFixture>
 		Assert.Equal(new object[] { "select 2", null }, rows);
 		var error = Assert.Throws<COMException>(() => rejected.AS_GetRecords("perdido", 0, out count, 0, "", ref parameters, ref owner));
 		Assert.Equal("Usuario o clave vacios", error.Message);
+	}
+
+	[Fact]
+	public void TimedOutStatementsAndUpdates_AreNotSentAgain()
+	{
+		using var slowServer = new AppServerFixture(1500);
+		KEdRmeti LoginWithShortTimeout()
+		{
+			var client = Connect(slowServer.Port);
+			Assert.Equal(0, client.ProgramLogin(new object[] { "ana", "secreta" }, out _, out _));
+			var channel = (IContextChannel)typeof(KEdRmeti).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(client);
+			channel.OperationTimeout = TimeSpan.FromMilliseconds(500);
+			return client;
+		}
+
+		using var sql = LoginWithShortTimeout();
+		var error = Assert.Throws<COMException>(() => sql.EjecutarSQL(new object[] { "insert into nomina" }, out _, out _));
+		Assert.StartsWith("System.TimeoutException", error.Message);
+		slowServer.WaitForLine("EjecutarSQL insert into nomina");
+
+		using var writer = LoginWithShortTimeout();
+		object owner = null;
+		error = Assert.Throws<COMException>(() => writer.AS_ApplyUpdates("vacaciones", new object[] { new object[] { 1, "uno" } }, 0, out _, ref owner));
+		Assert.StartsWith("System.TimeoutException", error.Message);
+		slowServer.WaitForLine("AS_ApplyUpdates vacaciones 1");
 	}
 
 	[Fact]

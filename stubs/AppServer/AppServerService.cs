@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.ServiceModel;
+using System.Threading;
 using KEdRmetiBD.ServiceReference;
 
 namespace AppServer
@@ -13,6 +14,8 @@ namespace AppServer
 	{
 		static readonly Dictionary<string, List<object>> Providers = new Dictionary<string, List<object>>();
 		static readonly Dictionary<string, object[]> ProviderParams = new Dictionary<string, object[]>();
+		/// <summary>Milliseconds that each call after login waits before it runs, as on a busy server.</summary>
+		public static int Delay;
 		string user;
 		object company;
 
@@ -20,6 +23,7 @@ namespace AppServer
 		{
 			if (user == null)
 				throw new FaultException("Se requiere iniciar sesion");
+			Thread.Sleep(Delay);
 		}
 
 		static List<object> Rows(string ProviderName)
@@ -71,6 +75,7 @@ namespace AppServer
 				pStError = "Sentencia SQL vacia";
 				return 1;
 			}
+			Console.WriteLine("EjecutarSQL " + pDataIN[0]);
 			pDataOUT = new object[] { pDataIN[0], company };
 			pStError = "";
 			return 0;
@@ -104,6 +109,7 @@ namespace AppServer
 				return "Delta no es un arreglo de filas";
 			lock (Providers)
 				Rows(ProviderName).AddRange(rows);
+			Console.WriteLine("AS_ApplyUpdates " + ProviderName + " " + rows.Length);
 			return null;
 		}
 

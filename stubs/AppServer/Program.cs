@@ -1,5 +1,6 @@
 // Stand-in for the application server: hosts IKEdRmetiWCF under Mono on
-// net.tcp://localhost:PORT/IKEdRmetiWCF, one AppServerService per session, until killed.
+// net.tcp://localhost:PORT/IKEdRmetiWCF, one AppServerService per session, until killed; an
+// optional second argument is the milliseconds each call after login waits.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -71,6 +72,7 @@ namespace AppServer
 	{
 		static void Main(string[] args)
 		{
+			AppServerService.Delay = args.Length > 1 ? int.Parse(args[1]) : 0;
 			ServiceHost host = new ServiceHost(typeof(AppServerService));
 			ServiceEndpoint endpoint = host.AddServiceEndpoint(typeof(IKEdRmetiWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + args[0] + "/IKEdRmetiWCF");
 			foreach (OperationDescription operation in endpoint.Contract.Operations)
