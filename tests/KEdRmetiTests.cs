@@ -151,12 +151,13 @@ public class KEdRmetiTests : IClassFixture<AppServerFixture>
 			return client;
 		}
 
+		// Both log in first: the stand-in opens no new session soon after a call times out.
 		using var sql = LoginWithShortTimeout();
+		using var writer = LoginWithShortTimeout();
 		var error = Assert.Throws<COMException>(() => sql.EjecutarSQL(new object[] { "insert into nomina" }, out _, out _));
 		Assert.StartsWith("System.TimeoutException", error.Message);
 		slowServer.WaitForLine("EjecutarSQL insert into nomina");
 
-		using var writer = LoginWithShortTimeout();
 		object owner = null;
 		error = Assert.Throws<COMException>(() => writer.AS_ApplyUpdates("vacaciones", new object[] { new object[] { 1, "uno" } }, 0, out _, ref owner));
 		Assert.StartsWith("System.TimeoutException", error.Message);
