@@ -17,9 +17,9 @@ public class KEdRmetiTests : IClassFixture<AppServerFixture>
 		return client;
 	}
 
-	KEdRmeti Login(string user = "ana")
+	KEdRmeti Login(string user = "ana", string port = null)
 	{
-		var client = Connect();
+		var client = Connect(port);
 		Assert.Equal(0, client.ProgramLogin(new object[] { user, "secreta" }, out _, out _));
 		return client;
 	}
@@ -144,8 +144,7 @@ public class KEdRmetiTests : IClassFixture<AppServerFixture>
 		using var slowServer = new AppServerFixture(1500);
 		KEdRmeti LoginWithShortTimeout()
 		{
-			var client = Connect(slowServer.Port);
-			Assert.Equal(0, client.ProgramLogin(new object[] { "ana", "secreta" }, out _, out _));
+			var client = Login(port: slowServer.Port);
 			var channel = (IContextChannel)typeof(KEdRmeti).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(client);
 			channel.OperationTimeout = TimeSpan.FromMilliseconds(500);
 			return client;
