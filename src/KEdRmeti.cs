@@ -30,8 +30,8 @@ namespace KEdRmetiBD
 		object g_data_in;
 		object g_data_out;
 		string g_Txterror;
-		string g_valueA;
-		string g_valueB;
+		string g_host;
+		string g_port;
 		
 		#region Construccion
 		public KEdRmeti()
@@ -46,23 +46,23 @@ namespace KEdRmetiBD
 		/// </summary>
 		private void InicializaServer()
 		{
-			this.Set_Appserver(g_valueA, g_valueB);
+			this.Set_Appserver(g_host, g_port);
 			if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
 			{
 				throw new System.Runtime.InteropServices.COMException(g_Txterror);
 			}
 		}
 
-		public void Set_Appserver(string valueA, string valueB)
+		public void Set_Appserver(string host, string port)
 		{
-			g_valueA = valueA;
-			g_valueB = valueB;
+			g_host = host;
+			g_port = port;
 
-			// Each call aborts the previous channel and replaces it; the two values are passed
+			// Each call aborts the previous channel and replaces it; host and port are passed
 			// straight to ServiceWrapper and kept so a later re-login can rebuild the same connection.
 			if (this.com != null)
 				((System.ServiceModel.IClientChannel)(this.com)).Abort();
-			this.com = new ServiceWrapper<IKEdRmetiWCF>(valueA, valueB).Channel;
+			this.com = new ServiceWrapper<IKEdRmetiWCF>(host, port).Channel;
 		}
 
 		#region IAppServer Members
@@ -312,16 +312,16 @@ namespace KEdRmetiBD
 			{
 				throw new System.Runtime.InteropServices.COMException(e.Message);
 			}
-            catch (System.ServiceModel.CommunicationException Exception)
+            catch (System.ServiceModel.CommunicationException e)
             {
                 p_data_out = 0;
-				p_txtError = Exception.Message;
+				p_txtError = e.Message;
                 return 0;
             }
-            catch (System.TimeoutException Exception)
+            catch (System.TimeoutException e)
             {
                 p_data_out = 0;
-				p_txtError = Exception.Message;
+				p_txtError = e.Message;
                 return 0;
             }
             catch (Exception e)
@@ -514,9 +514,9 @@ namespace KEdRmetiBD
             {
 				InicializaServer();
 				object[] pDataIN1 = (object[])pDataIN;
-				object[] pDataOUT2;
-				int Retorno = com.EjecutarSQL(pDataIN1, out pDataOUT2, out pStError);
-				pDataOUT = pDataOUT2;
+				object[] pDataOUT1;
+				int Retorno = com.EjecutarSQL(pDataIN1, out pDataOUT1, out pStError);
+				pDataOUT = pDataOUT1;
 				return Retorno;
 			}
 			catch (System.TimeoutException e)
