@@ -193,7 +193,7 @@ namespace KEdRmetiBD
 		{
 			try
 			{
-				return (object)com.AS_GetProviderNames();
+				return com.AS_GetProviderNames();
 			}
 			catch (System.ServiceModel.FaultException e)
 			{
@@ -202,7 +202,7 @@ namespace KEdRmetiBD
             catch (System.ServiceModel.CommunicationException)
             {
 				InicializaServer();
-				return (object)com.AS_GetProviderNames();
+				return com.AS_GetProviderNames();
 			}
             catch (System.TimeoutException e)
             {
@@ -217,7 +217,7 @@ namespace KEdRmetiBD
 		{
 			try
 			{
-				return (object)com.AS_GetParams(ProviderName, ref OwnerData);
+				return com.AS_GetParams(ProviderName, ref OwnerData);
 			}
 			catch (System.ServiceModel.FaultException e)
 			{
@@ -226,7 +226,7 @@ namespace KEdRmetiBD
             catch (System.ServiceModel.CommunicationException)
             {
 				InicializaServer();
-				return (object)com.AS_GetParams(ProviderName, ref OwnerData);
+				return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (System.TimeoutException e)
             {
@@ -241,7 +241,7 @@ namespace KEdRmetiBD
 		{
 			try
 			{
-				return (object)com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+				return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
 			}
 			catch (System.ServiceModel.FaultException e)
 			{
@@ -250,7 +250,7 @@ namespace KEdRmetiBD
             catch (System.ServiceModel.CommunicationException)
             {
 				InicializaServer();
-				return (object)com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+				return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
 			}
             catch (System.TimeoutException e)
             {
@@ -302,9 +302,8 @@ namespace KEdRmetiBD
 			try
 			{
 				g_data_in = p_data_in;
-				object[] pDataIN = (object[])p_data_in;
 				object[] pDataOUT;
-                int Retorno = com.ProgramLogin(pDataIN, out pDataOUT, out p_txtError);
+                int Retorno = com.ProgramLogin((object[])p_data_in, out pDataOUT, out p_txtError);
                 p_data_out = pDataOUT;
 				return Retorno;
 			}
@@ -369,8 +368,7 @@ namespace KEdRmetiBD
 		{
 			try
 			{
-                // The contract already returns DateTime, so this cast changes nothing.
-                return (DateTime)com.BuscarFechaServidor();
+                return com.BuscarFechaServidor();
 			}
 			catch (System.ServiceModel.FaultException e)
 			{
@@ -418,9 +416,8 @@ namespace KEdRmetiBD
 		{
 			try
 			{
-				object[] pDataIN1 = (object[])pArrPrograma;
 				object[] pDataOUT1;
-				com.BuscarPathProgramaArreglo(pDataIN1, pStParams, pStTipUsua, pStCodUsua, out pDataOUT1);
+				com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDataOUT1);
 				pDataOUT = pDataOUT1;
 			}
 			catch (System.ServiceModel.FaultException e)
@@ -445,9 +442,7 @@ namespace KEdRmetiBD
 		{
 			try
 			{
-				object[] pDataIN1 = (object[])pDataIN;
-				int Retorno = com.GenerarRMT(pDataIN1);
-				return Retorno;
+				return com.GenerarRMT((object[])pDataIN);
 			}
 			catch (System.ServiceModel.FaultException e)
 			{
@@ -471,8 +466,7 @@ namespace KEdRmetiBD
 		{
 			try
 			{
-				object[] pDataIN1 = (object[])pDataIN;
-				com.AsignaEmpresa(pDataIN1);
+				com.AsignaEmpresa((object[])pDataIN);
 			}
 			catch (System.ServiceModel.FaultException e)
 			{
@@ -500,9 +494,8 @@ namespace KEdRmetiBD
 		{
 			try
 			{
-				object[] pDataIN1 = (object[])pDataIN;
 				object[] pDataOUT1;
-				int Retorno = com.EjecutarSQL(pDataIN1, out pDataOUT1, out pStError);
+				int Retorno = com.EjecutarSQL((object[])pDataIN, out pDataOUT1, out pStError);
 				pDataOUT = pDataOUT1;
 				return Retorno;
 			}
@@ -513,9 +506,8 @@ namespace KEdRmetiBD
             catch (System.ServiceModel.CommunicationException)
             {
 				InicializaServer();
-				object[] pDataIN1 = (object[])pDataIN;
 				object[] pDataOUT1;
-				int Retorno = com.EjecutarSQL(pDataIN1, out pDataOUT1, out pStError);
+				int Retorno = com.EjecutarSQL((object[])pDataIN, out pDataOUT1, out pStError);
 				pDataOUT = pDataOUT1;
 				return Retorno;
 			}
